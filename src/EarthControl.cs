@@ -5,41 +5,6 @@ using System.Collections.Generic;
 using DigitalRuby.Tween;
 using UnityEngine.Sprites;
 
-#region ScreenHand
-
-/// <summary>
-/// Gesture and camera state shared across frames. camera_pos_lerp is the committed zoom, from 0
-/// (far view) up to camera_lerp_max. temp_touch_dis below 0 means no pinch baseline exists yet.
-/// temp_delta_time below 0 means no fling is pending.
-/// </summary>
-public class HandParam
-{
-    public Vector3 camera_far_pos;
-    public Vector3 camera_near_pos;
-    public float camera_lerp_max;
-
-    public Vector3 camera_far_angle;
-    public Vector3 camera_near_angle;
-
-    public float diagonal;
-    public float camera_pos_lerp;
-
-    public float temp_touch_dis;
-    public float temp_camera_pos_lerp;
-
-    public Vector2 temp_relative_pos;
-    public float temp_drag;
-    public float temp_delta_time;
-
-    public float temp_axisX;
-    public float temp_axisY;
-
-    public Vector3 temp_mousedown_pos;
-    public float temp_mousedown_time;
-
-    public int temp_mouse_state;
-}
-#endregion
 
 public class EarthControl : MonoBehaviour
 {

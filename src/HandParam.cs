@@ -1,5 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// Gesture and camera state shared across frames. camera_pos_lerp is the committed zoom, from 0
+/// (far view) up to camera_lerp_max. temp_touch_dis below 0 means no pinch baseline exists yet.
+/// temp_delta_time below 0 means no fling is pending.
+/// </summary>
 public class HandParam
 {
     //Camera,近景,远景的角度
