@@ -164,6 +164,8 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return mParent; } }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
 
         internal void MoveTo(Transform other, bool withHierarchy = true)
         {
