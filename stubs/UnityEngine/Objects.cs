@@ -75,12 +75,11 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component, new()
         {
-            if (typeof(T) == typeof(RectTransform) || (typeof(UI.Graphic).IsAssignableFrom(typeof(T)) && !(GetComponent<RectTransform>() is RectTransform)))
+            if (typeof(T) == typeof(RectTransform) || (typeof(UI.Graphic).IsAssignableFrom(typeof(T)) && !(transform is RectTransform)))
             {
                 // UI objects carry a RectTransform in place of the plain Transform.
-                Transform old = transform;
                 var rect = new RectTransform { gameObject = this };
-                old.MoveTo(rect);
+                transform.MoveTo(rect);
                 components[0] = rect;
                 if (typeof(T) == typeof(RectTransform)) return rect as T;
             }
