@@ -34,4 +34,8 @@ public abstract class GlobeTest : IDisposable
     }
     protected static string Header { get { return GlobeHost.State().Split(" | ")[1]; } }
     protected static Vector3 CameraPosition { get { return Camera.main.transform.position; } }
+    /// <summary>The camera's z at a zoom: far -6.23 to near -1.143, eased out as UpdateCamera does.</summary>
+    protected static float CameraZAt(float zoom) { return -6.23f + (6.23f - 1.143f) * Mathf.Sin(Mathf.PI / 2 * zoom); }
+    /// <summary>Debuger's text for a table row's pitch and yaw fields.</summary>
+    protected static string AnglesOf(string pitch, string yaw) { return float.Parse(pitch).ToString("f2") + "," + float.Parse(yaw).ToString("f2"); }
 }

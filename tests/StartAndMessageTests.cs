@@ -22,7 +22,7 @@ public class StartAndMessageTests : GlobeTest
         GlobeHost.Run("fly 日本");
         GlobeHost.Run("wait 1");
         string[] reset = ConfigForm.gCountryByName["日本"].reset_axisx_axisy.Split(',');
-        Assert.Equal(float.Parse(reset[0]).ToString("f2") + "," + float.Parse(reset[1]).ToString("f2"), Angles);
+        Assert.Equal(AnglesOf(reset[0], reset[1]), Angles);
         Assert.Equal("country=日本 | header=Japan / 日本 | flag=flag_japan(Clone) | angles=" + Angles + " | camera=(0.00, 0.00, -6.23) | list=closed",
             GlobeHost.State());
         Assert.Equal(MaskColorOf("日本"), EarthMaterial.GetColor("_MaskColor"));

@@ -51,8 +51,7 @@ public class TouchTests : GlobeTest
 
         GlobeHost.Run("pinch 100 1900");
         GlobeHost.Run("pinch 100 1900");
-        float near = Mathf.Sin(Mathf.PI / 2 * 0.85f);
-        Assert.Equal(-6.23f + (6.23f - 1.143f) * near, CameraPosition.z, 3);
+        Assert.Equal(CameraZAt(0.85f), CameraPosition.z, 3);
 
         GlobeHost.Run("pinch 1900 100");
         GlobeHost.Run("pinch 1900 100");

@@ -85,9 +85,8 @@ public class UiTests : GlobeTest
         Assert.Contains(">泰国<", RowText(HighlightedRow()));
         GlobeHost.Run("wait 2");
         string[] lerp = ConfigForm.gCountryByName["泰国"].lerp_axisx_axisy.Split(',');
-        Assert.Equal(float.Parse(lerp[1]).ToString("f2") + "," + float.Parse(lerp[2]).ToString("f2"), Angles);
-        float near = Mathf.Sin(Mathf.PI / 2 * float.Parse(lerp[0]));
-        Assert.Equal(-6.23f + (6.23f - 1.143f) * near, CameraPosition.z, 3);
+        Assert.Equal(AnglesOf(lerp[1], lerp[2]), Angles);
+        Assert.Equal(CameraZAt(float.Parse(lerp[0])), CameraPosition.z, 3);
         Assert.Equal("泰国", EarthControl.gInstance.CurrentCountry);
         Assert.Equal(MaskColorOf("泰国"), EarthMaterial.GetColor("_MaskColor"));
 
@@ -120,8 +119,8 @@ public class UiTests : GlobeTest
         Assert.True(UIControl.gInstance.airPlaneButton.gameObject.activeSelf);
         Assert.False(plane.gameObject.activeSelf);
         string[] go = ConfigForm.gCountryByName["巴西"].go_fly_axisx_axisy.Split(',');
-        Assert.Equal(float.Parse(go[0]).ToString("f2") + "," + float.Parse(go[1]).ToString("f2"), Angles);
-        Assert.Equal(-6.23f + (6.23f - 1.143f) * Mathf.Sin(Mathf.PI / 2 * 0.4f), CameraPosition.z, 3);
+        Assert.Equal(AnglesOf(go[0], go[1]), Angles);
+        Assert.Equal(CameraZAt(0.4f), CameraPosition.z, 3);
     }
 
     [Fact]
