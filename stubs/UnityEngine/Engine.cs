@@ -71,7 +71,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (mb.enabled && mb.started && !mb.destroyed && mb.gameObject.activeInHierarchy) mb.Call("Update");
             foreach (Coroutine co in coroutines.ToArray())
-                if (!co.done && (co.owner.destroyed || co.owner.gameObject.destroyed)) co.done = true;
+                if (!co.done && co.owner.destroyed) co.done = true;
                 else if (!co.done && Time.frameCount >= co.resumeFrame && Time.time >= co.resumeAt) co.Step();
             coroutines.RemoveAll(co => co.done);
         }
