@@ -495,7 +495,7 @@ public class EarthControl : MonoBehaviour
                 mHandParam.temp_relative_pos = Vector2.zero;
                 mHandParam.temp_axisX = tAngleX0.x;
                 mHandParam.temp_axisY = tAngleY0.y;
-                lockUpdate = false;
+                lockUpdate = true;
             }, (tt) =>
             {
                 // The exact target angles are set on completion; the tweened value can differ from

@@ -83,6 +83,7 @@ public class UiTests : GlobeTest
         Assert.Equal("header=Thailand / 泰国", Header);
         Assert.Contains("AudioSource.PlayOneShot(泰国, 1)", log.ToString());
         Assert.Contains(">泰国<", RowText(HighlightedRow()));
+        Assert.False(EarthControl.gInstance.Fly("日本"));
         GlobeHost.Run("wait 2");
         string[] lerp = ConfigForm.gCountryByName["泰国"].lerp_axisx_axisy.Split(',');
         Assert.Equal(AnglesOf(lerp[1], lerp[2]), Angles);
