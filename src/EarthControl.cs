@@ -230,14 +230,14 @@ public class EarthControl : MonoBehaviour
             
         }
 
-        // This is the fling after release. The first step takes 1.5 off the magnitude. After that
-        // the drag is 2% of what remains, so the speed decays by 2% per frame until the magnitude
-        // is approximately zero.
+        // This is the fling after release. The first step takes 1.5 off the magnitude, or all of it
+        // when it is smaller, so a slow fling never reverses. After that the drag is 2% of what
+        // remains, so the speed decays by 2% per frame until the magnitude is approximately zero.
         if(0 == touchCount && 0.0f <= mHandParam.temp_delta_time)
         {
             RotatingEarth(mHandParam.temp_relative_pos, mHandParam.temp_delta_time);
 
-            Vector2 drag = (Vector2.zero - mHandParam.temp_relative_pos).normalized * mHandParam.temp_drag;
+            Vector2 drag = (Vector2.zero - mHandParam.temp_relative_pos).normalized * Mathf.Min(mHandParam.temp_drag, mHandParam.temp_relative_pos.magnitude);
             if(Mathf.Approximately(0, mHandParam.temp_relative_pos.magnitude))
             {
                 mHandParam.temp_relative_pos = Vector2.zero;

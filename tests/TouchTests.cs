@@ -36,6 +36,12 @@ public class TouchTests : GlobeTest
         yaw = Yaw;
         GlobeHost.Run("wait 2");
         Assert.True(Math.Abs(yaw - Yaw) < 0.015f);
+
+        // A slow drag's fling stops; it never turns the globe back the other way.
+        GlobeHost.Run("drag 600 540 610 540");
+        yaw = Yaw;
+        GlobeHost.Run("wait 2");
+        Assert.True(Yaw <= yaw);
     }
 
     [Fact]
