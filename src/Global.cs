@@ -130,7 +130,7 @@ public class Global : MonoBehaviour
                 debugStr += EarthControl.gInstance.Debuger() + "\n";
                 Debug.LogError(debugStr);
             }
-            ToUnity_FlyToCountry(countrys[debugIndex]);
+            ToUnity_FlyToCountry(countrys[debugIndex % countrys.Length]);
             debugIndex++;
         }
         //调试用
