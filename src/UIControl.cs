@@ -383,7 +383,9 @@ public class UIControl : MonoBehaviour
     {
         countryScrollView.gameObject.SetActive(false);
         hideMask.gameObject.SetActive(false);
-        transform.Find("countryList/updown").localEulerAngles = new Vector3(0, 0, 0);
+        Image i = transform.Find("countryList/updown").GetComponent<Image>();
+        i.sprite = ResAb.LoadSprite("sprite_public", "ic-xl");
+        i.SetNativeSize();
     }
 
     public bool IsTop()
