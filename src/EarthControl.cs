@@ -168,12 +168,12 @@ public class EarthControl : MonoBehaviour
                 if (mHandParam.temp_axisX > max)
                 {
                     mHandParam.temp_axisX = max;
-                    mAxisX.localEulerAngles = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+                    mAxisX.localEulerAngles = new Vector3(mHandParam.temp_axisX, 0, 0);
                 }
                 else if (mHandParam.temp_axisX < min)
                 {
                     mHandParam.temp_axisX = min;
-                    mAxisX.localEulerAngles = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+                    mAxisX.localEulerAngles = new Vector3(mHandParam.temp_axisX, 0, 0);
 
                 }
                 float lerp = Mathf.Sin(Mathf.PI / 2 * mHandParam.temp_camera_pos_lerp);
@@ -277,13 +277,13 @@ public class EarthControl : MonoBehaviour
         float min = GetAxisXMin(mHandParam.camera_pos_lerp);
         float max = GetAxisXMax(mHandParam.camera_pos_lerp);
         mHandParam.temp_axisX = Mathf.Clamp(mHandParam.temp_axisX + deltaPos.y / deltaTime / coefficient_x, min, max);
-        mAxisX.localEulerAngles = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+        mAxisX.localEulerAngles = new Vector3(mHandParam.temp_axisX, 0, 0);
 
         float coefficient_y = Mathf.Sin(Mathf.PI / 2 * mHandParam.camera_pos_lerp - Mathf.PI / 2) + 1;
         coefficient_y = Mathf.Lerp(500, 2200, coefficient_y);
         // Yaw is not clamped and can grow past ±360.
         mHandParam.temp_axisY = mHandParam.temp_axisY + deltaPos.x / deltaTime / -coefficient_y;
-        mAxisY.localEulerAngles = new Vector3(0, (float)mHandParam.temp_axisY, 0);
+        mAxisY.localEulerAngles = new Vector3(0, mHandParam.temp_axisY, 0);
     }
     #endregion
 
@@ -456,7 +456,7 @@ public class EarthControl : MonoBehaviour
         Vector3 endAngleX = new Vector3(float.Parse(lerp_axisx_axisy[1]), 0, 0);
         Vector3 endAngleY = new Vector3(0, float.Parse(lerp_axisx_axisy[2]), 0);
 
-        Vector3 angleX0 = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+        Vector3 angleX0 = new Vector3(mHandParam.temp_axisX, 0, 0);
         // DeltaAngle gives the shortest signed turn, so the tween goes the short way round. From
         // 170° to -170° the end value is 190°, a 20° turn rather than 340°.
         Vector3 angleX1 = angleX0 + new Vector3(Mathf.DeltaAngle(angleX0.x, endAngleX.x), 0, 0);
@@ -546,7 +546,7 @@ public class EarthControl : MonoBehaviour
 
         if (isSmooth)
         {
-            Vector3 angleX0 = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+            Vector3 angleX0 = new Vector3(mHandParam.temp_axisX, 0, 0);
             Vector3 angleX1 = angleX0 + new Vector3(Mathf.DeltaAngle(angleX0.x, endAngleX.x), 0, 0);
             Vector3 angleY0 = mAxisY.transform.localEulerAngles;
             Vector3 angleY1 = angleY0 + new Vector3(0, Mathf.DeltaAngle(angleY0.y, endAngleY.y), 0);
@@ -628,7 +628,7 @@ public class EarthControl : MonoBehaviour
         Vector3 endAngleX = new Vector3(float.Parse(go_fly_axisx_axisy[0]), 0, 0);
         Vector3 endAngleY = new Vector3(0, float.Parse(go_fly_axisx_axisy[1]), 0);
 
-        Vector3 angleX0 = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+        Vector3 angleX0 = new Vector3(mHandParam.temp_axisX, 0, 0);
         Vector3 angleX1 = angleX0 + new Vector3(Mathf.DeltaAngle(angleX0.x, endAngleX.x), 0, 0);
         Vector3 angleY0 = mAxisY.transform.localEulerAngles;
         Vector3 angleY1 = angleY0 + new Vector3(0, Mathf.DeltaAngle(angleY0.y, endAngleY.y), 0);
@@ -720,7 +720,7 @@ public class EarthControl : MonoBehaviour
         string[] lerp_axisx_axisy = config.reset_axisx_axisy.Split(',');
         Vector3 endAngleX = new Vector3(float.Parse(lerp_axisx_axisy[0]), 0, 0);
         Vector3 endAngleY = new Vector3(0, float.Parse(lerp_axisx_axisy[1]), 0);
-        Vector3 angleX0 = new Vector3((float)mHandParam.temp_axisX, 0, 0);
+        Vector3 angleX0 = new Vector3(mHandParam.temp_axisX, 0, 0);
         Vector3 angleX1 = angleX0 + new Vector3(Mathf.DeltaAngle(angleX0.x, endAngleX.x), 0, 0);
         Vector3 angleY0 = mAxisY.transform.localEulerAngles;
         Vector3 angleY1 = angleY0 + new Vector3(0, Mathf.DeltaAngle(angleY0.y, endAngleY.y), 0);
