@@ -717,9 +717,9 @@ public class EarthControl : MonoBehaviour
 
         // Pitch and yaw come from reset_axisx_axisy. The view ends fully zoomed out at lerp 0,
         // taking at most 0.7 s.
-        string[] lerp_axisx_axisy = config.reset_axisx_axisy.Split(',');
-        Vector3 endAngleX = new Vector3(float.Parse(lerp_axisx_axisy[0]), 0, 0);
-        Vector3 endAngleY = new Vector3(0, float.Parse(lerp_axisx_axisy[1]), 0);
+        string[] reset_axisx_axisy = config.reset_axisx_axisy.Split(',');
+        Vector3 endAngleX = new Vector3(float.Parse(reset_axisx_axisy[0]), 0, 0);
+        Vector3 endAngleY = new Vector3(0, float.Parse(reset_axisx_axisy[1]), 0);
         Vector3 angleX0 = new Vector3(mHandParam.temp_axisX, 0, 0);
         Vector3 angleX1 = angleX0 + new Vector3(Mathf.DeltaAngle(angleX0.x, endAngleX.x), 0, 0);
         Vector3 angleY0 = mAxisY.transform.localEulerAngles;
