@@ -63,8 +63,8 @@ public class UIControl : MonoBehaviour
                 flag.SetNativeSize();
                 // The flag is scaled so its height is 63 units and it keeps its aspect ratio; a
                 // sprite 40 high scales by 1.575.
-                float min = 63f / flag.rectTransform.sizeDelta.y;
-                flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * min, flag.rectTransform.sizeDelta.y * min);
+                float scale = 63f / flag.rectTransform.sizeDelta.y;
+                flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * scale, flag.rectTransform.sizeDelta.y * scale);
             }
 
             // Rows are reused, so every update must either claim the shared highlight or hide it
@@ -286,8 +286,8 @@ public class UIControl : MonoBehaviour
                     flag.SetNativeSize();
                     // For example, a sprite 100 high scales by 1.5; if it becomes 225 wide, its
                     // centre is at -75 + 112.5 = 37.5.
-                    float min = 150f/flag.rectTransform.sizeDelta.y;
-                    flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * min, flag.rectTransform.sizeDelta.y * min);
+                    float scale = 150f/flag.rectTransform.sizeDelta.y;
+                    flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * scale, flag.rectTransform.sizeDelta.y * scale);
                     flag.rectTransform.anchoredPosition = new Vector2(-75 + flag.rectTransform.sizeDelta.x *0.5f, 0);
 
                     break;
@@ -297,8 +297,8 @@ public class UIControl : MonoBehaviour
                     string flagSpriteName = ("flag_" + ConfigForm.gCountryByName[country].country_name_en).Replace(" ", "").ToLower();
                     flag.sprite = ResAb.LoadSprite("sprite_public", flagSpriteName);
                     flag.SetNativeSize();
-                    float min = 150f/flag.rectTransform.sizeDelta.y;
-                    flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * min, flag.rectTransform.sizeDelta.y * min);
+                    float scale = 150f/flag.rectTransform.sizeDelta.y;
+                    flag.rectTransform.sizeDelta = new Vector2(flag.rectTransform.sizeDelta.x * scale, flag.rectTransform.sizeDelta.y * scale);
                     // Some countries keep the 150-high scale but get a fixed horizontal offset in
                     // place of the left-edge rule.
                     switch(country)
