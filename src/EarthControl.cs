@@ -377,7 +377,7 @@ public class EarthControl : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         string selectcountry = string.Empty;
-        string peopleColor = string.Empty;
+        string mapColor = string.Empty;
         // Collider hits take priority. Only objects with a SpriteRenderer count, and the country
         // key is the parent object's name.
         if (Physics.Raycast(ray, out hit))
@@ -386,7 +386,7 @@ public class EarthControl : MonoBehaviour
             if (null != spriteRender)
             {
                 selectcountry = hit.collider.gameObject.transform.parent.gameObject.name;
-                peopleColor = ConfigForm.gCountryByName[selectcountry].map_color;
+                mapColor = ConfigForm.gCountryByName[selectcountry].map_color;
             }
         }
 
@@ -418,10 +418,10 @@ public class EarthControl : MonoBehaviour
             int rr = 60 * Mathf.RoundToInt(color.r * 255 / 60);
             int rg = 60 * Mathf.RoundToInt(color.g * 255 / 60);
             int rb = 60 * Mathf.RoundToInt(color.b * 255 / 60);
-            peopleColor = rr + "," + rg + "," + rb;
-            if(ConfigForm.gCountryColor2Name.ContainsKey(peopleColor))
+            mapColor = rr + "," + rg + "," + rb;
+            if(ConfigForm.gCountryColor2Name.ContainsKey(mapColor))
             {
-                selectcountry = ConfigForm.gCountryColor2Name[peopleColor];
+                selectcountry = ConfigForm.gCountryColor2Name[mapColor];
                 SoundManager.Get().PlayShort("country_name", selectcountry, 1);
                 Debug.LogError("通过颜色选择：\nselectCountry = " + selectcountry + " color = " + (color * 255));
             }
