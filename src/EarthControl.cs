@@ -14,7 +14,7 @@ public class EarthControl : MonoBehaviour
     private HandParam mHandParam;
     public Earth mEarth;
     private RenderTexture mCameraRender;
-    private Camera mCaeraRender;
+    private Camera mRenderCamera;
     private Texture2D myTexture2D;
     public bool lockUpdate;
     #region ScreenHand
@@ -91,10 +91,10 @@ public class EarthControl : MonoBehaviour
 
         Camera.main.transform.position = mHandParam.camera_far_pos;
         Camera.main.transform.localEulerAngles = Vector3.zero;
-        mCaeraRender = Camera.main.transform.Find("CameraRender").GetComponent<Camera>();
+        mRenderCamera = Camera.main.transform.Find("CameraRender").GetComponent<Camera>();
         // The texture is the same size as the screen, so Input.mousePosition serves directly as a
         // pixel coordinate in SelectCountry.
-        mCaeraRender.targetTexture = new RenderTexture(Common.ScreenWidth, Common.ScreenHeight, 16);
+        mRenderCamera.targetTexture = new RenderTexture(Common.ScreenWidth, Common.ScreenHeight, 16);
 
         // Snaps to the home view without animation and selects the home country.
         StartCoroutine(TReset(false));
@@ -402,7 +402,7 @@ public class EarthControl : MonoBehaviour
 
             // ReadPixels copies from the active render texture, so the render camera's target must
             // be made active first.
-            RenderTexture.active = mCaeraRender.targetTexture;
+            RenderTexture.active = mRenderCamera.targetTexture;
             //物理屏幕转界面x,y
             int x = (int)Input.mousePosition.x;
             int y = (int)Input.mousePosition.y;
