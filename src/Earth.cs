@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Earth : MonoBehaviour
 {
-    public SphereCollider mColider;
+    public SphereCollider mCollider;
     private Transform mDiqiu;
     private Transform mFlag;
     private Material mMatDiqiu;
@@ -31,11 +31,11 @@ public class Earth : MonoBehaviour
         mDiqiu = ResAb.LoadPrefab("prefab_earth", "prefab_earth", transform, Vector3.zero).transform;
         mDiqiu.name = "mDiqiu";
         mDiqiu.localEulerAngles = new Vector3(-88f, 21f, -82f);
-        mColider = gameObject.AddComponent<SphereCollider>();
+        mCollider = gameObject.AddComponent<SphereCollider>();
         // Trigger sphere of radius 1 in local space, so touches can hit the globe without it
         // blocking physics.
-        mColider.radius = 1;
-        mColider.isTrigger = true;
+        mCollider.radius = 1;
+        mCollider.isTrigger = true;
 
         #endregion
 
@@ -86,9 +86,9 @@ public class Earth : MonoBehaviour
                                 ConfigForm.gCountryByName[kv.Key].country_name_en.Replace(" ", "").ToLower();
             flagRenderer.sprite = ResAb.LoadSprite("sprite_public", flagSpName);
             flagRenderer.material = mFlagMat;
-            BoxCollider mCollider = data.flagSprite.gameObject.AddComponent<BoxCollider>();
-            mCollider.size = new Vector3(flagRenderer.size.x, flagRenderer.size.y, 0.1f);
-            mCollider.center = Vector3.zero;
+            BoxCollider flagCollider = data.flagSprite.gameObject.AddComponent<BoxCollider>();
+            flagCollider.size = new Vector3(flagRenderer.size.x, flagRenderer.size.y, 0.1f);
+            flagCollider.center = Vector3.zero;
         }
         #endregion
     }
