@@ -352,10 +352,10 @@ public class UIControl : MonoBehaviour
         bool active = !countryScrollView.gameObject.activeSelf;
         countryScrollView.gameObject.SetActive(active);
         hideMask.gameObject.SetActive(active);
-        Image i = transform.Find("countryList/updown").GetComponent<Image>();
-        i.sprite = ResAb.LoadSprite("sprite_public", countryScrollView.gameObject.activeSelf ? "ic-sq" : "ic-xl");
+        Image updown = transform.Find("countryList/updown").GetComponent<Image>();
+        updown.sprite = ResAb.LoadSprite("sprite_public", countryScrollView.gameObject.activeSelf ? "ic-sq" : "ic-xl");
 
-        i.SetNativeSize();
+        updown.SetNativeSize();
         //设置列表位置
         if (active)
         {
@@ -366,13 +366,13 @@ public class UIControl : MonoBehaviour
                 // - 3 value can be negative for the first entries.
                 countryContext.anchoredPosition = new Vector2(countryContext.anchoredPosition.x, (index - 3)* CountryScrollItem.height);
 
-                for (int i2 = 0; i2 < countryScrollItem.Count; i2++)
+                for (int i = 0; i < countryScrollItem.Count; i++)
                 {
                     // This reads countryName on every row, so a row blanked by recycling must hold
                     // an empty string rather than null.
-                    if (countryScrollItem[i2].countryName.Equals(EarthControl.gInstance.CurrentCountry))
+                    if (countryScrollItem[i].countryName.Equals(EarthControl.gInstance.CurrentCountry))
                     {
-                        countryScrollItem[i2].UpdateData(EarthControl.gInstance.CurrentCountry);
+                        countryScrollItem[i].UpdateData(EarthControl.gInstance.CurrentCountry);
                     }
                 }
             }
@@ -383,9 +383,9 @@ public class UIControl : MonoBehaviour
     {
         countryScrollView.gameObject.SetActive(false);
         hideMask.gameObject.SetActive(false);
-        Image i = transform.Find("countryList/updown").GetComponent<Image>();
-        i.sprite = ResAb.LoadSprite("sprite_public", "ic-xl");
-        i.SetNativeSize();
+        Image updown = transform.Find("countryList/updown").GetComponent<Image>();
+        updown.sprite = ResAb.LoadSprite("sprite_public", "ic-xl");
+        updown.SetNativeSize();
     }
 
     public bool IsTop()
