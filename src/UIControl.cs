@@ -390,12 +390,7 @@ public class UIControl : MonoBehaviour
 
     public bool IsTop()
     {
-        bool r = false;
-        if (countryScrollView.gameObject.activeSelf)
-        {
-            r = true;
-        }
-        return r;
+        return countryScrollView.gameObject.activeSelf;
     }
 
     bool lockUI = false;
