@@ -475,7 +475,7 @@ public class UIControl : MonoBehaviour
 
     public void Debuger(string msg)
     {
-        Text t = transform.transform.Find("Text").GetComponent<Text>();
+        Text t = transform.Find("Text").GetComponent<Text>();
         string[] src = t.text.Split('\n');
         List<string> ss = new List<string>();
         ss.AddRange(src);
