@@ -316,18 +316,18 @@ public class UIControl : MonoBehaviour
 
         Text text = transform.Find("countryList/Text").GetComponent<Text>();
         config = ConfigForm.gCountryByName[country];
-        string g = "";
+        string label = "";
         if(config.country_name_en.Length>11)
         {
             // Names longer than 11 chars lose 2 size per extra char: 15 chars gives size 32.
-            g = "<size="+ (40 - (config.country_name_en.Length-11)*2)+">" + config.country_name_en + "</size>\n";
+            label = "<size="+ (40 - (config.country_name_en.Length-11)*2)+">" + config.country_name_en + "</size>\n";
         }
         else
         {
-            g = "<size=40>" + config.country_name_en + "</size>\n";
+            label = "<size=40>" + config.country_name_en + "</size>\n";
         }
-        g += "<size=30>" + config.country_name_ch + "</size>";
-        text.text = g;
+        label += "<size=30>" + config.country_name_ch + "</size>";
+        text.text = label;
     }
     public void HideCountryFlag()
     {
