@@ -477,21 +477,21 @@ public class UIControl : MonoBehaviour
     {
         Text t = transform.Find("Text").GetComponent<Text>();
         string[] src = t.text.Split('\n');
-        List<string> ss = new List<string>();
-        ss.AddRange(src);
-        ss.Add(msg);
+        List<string> lines = new List<string>();
+        lines.AddRange(src);
+        lines.Add(msg);
         // Only the last 40 lines are kept; because every line ends in a newline, the split adds an
         // empty entry each time, and that entry counts toward the 40.
-        while (40 < ss.Count)
+        while (40 < lines.Count)
         {
-            ss.RemoveAt(0);
+            lines.RemoveAt(0);
         }
 
-        string a = "";
-        for (int i = 0; i < ss.Count;i++)
+        string joined = "";
+        for (int i = 0; i < lines.Count;i++)
         {
-            a += ss[i] + "\n";
+            joined += lines[i] + "\n";
         }
-        t.text = a;
+        t.text = joined;
     }
 }
