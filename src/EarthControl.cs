@@ -516,7 +516,6 @@ public class EarthControl : MonoBehaviour
         mHandParam.temp_relative_pos = Vector2.zero;
         mHandParam.temp_axisX = endAngleX.x;
         mHandParam.temp_axisY = endAngleY.y;
-        lockUpdate = false;
         UpdateCamera(endLerp);
         mEarth.FlushFlagScale(Mathf.Sin(Mathf.PI / 2 * endLerp));
         lockUpdate = false;
