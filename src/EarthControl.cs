@@ -776,7 +776,7 @@ public class EarthControl : MonoBehaviour
 
     #endregion
 
-    #region 暂时没用了，以后有用
+    #region 锁定输入
     public void UpdateLock()
     {
         lockUpdate = true;
